@@ -1,0 +1,7 @@
+namespace EvteTo.Hub.SfdAgent.Schemas
+{
+   public static class ServiceHourOperations
+   {
+      public const string Install = "install";
+   }
+}
