@@ -6,6 +6,120 @@
 namespace EvteTo.Hub.SfdAgent.Schemas {
     using System;
     using System.Xml.Serialization;
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.evteto.com/schemas/DeploymentManifest/1")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.evteto.com/schemas/DeploymentManifest/1", IsNullable=false)]
+    public partial class DeploymentManifest {
+        
+        public DeploymentManifestIdentity Identity { get; set; }
+        
+        public DeploymentManifestContentManifest ContentManifest { get; set; }
+        
+        [System.Xml.Serialization.XmlArrayItemAttribute("Property", IsNullable=false)]
+        public DeploymentManifestProperty[] Properties { get; set; }
+        
+        [System.Xml.Serialization.XmlArrayItemAttribute("Dependency", IsNullable=false)]
+        public DeploymentManifestDependency[] Dependencies { get; set; }
+        
+        [System.Xml.Serialization.XmlArrayItemAttribute("Method", IsNullable=false)]
+        public DeploymentManifestMethod[] Deploy { get; set; }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.evteto.com/schemas/DeploymentManifest/1")]
+    public partial class DeploymentManifestIdentity {
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public DeploymentManifestIdentityArchitecture Architecture { get; set; }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.evteto.com/schemas/DeploymentManifest/1")]
+    public partial class DeploymentManifestContentManifest {
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Id { get; set; }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.evteto.com/schemas/DeploymentManifest/1")]
+    public partial class DeploymentManifestProperty {
+        
+        [System.Xml.Serialization.XmlElementAttribute("MSIQuery", typeof(MSIQuery))]
+        [System.Xml.Serialization.XmlElementAttribute("RegistryQuery", typeof(RegistryQuery))]
+        public object Item { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Id { get; set; }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.evteto.com/schemas/DeploymentManifest/1")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.evteto.com/schemas/DeploymentManifest/1", IsNullable=false)]
+    public partial class MSIQuery {
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string UpgradeCode { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string ProductCode { get; set; }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.evteto.com/schemas/DeploymentManifest/1")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.evteto.com/schemas/DeploymentManifest/1", IsNullable=false)]
+    public partial class RegistryQuery {
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public RegistryQueryKey Key { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Path { get; set; }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.evteto.com/schemas/DeploymentManifest/1")]
+    public partial class DeploymentManifestDependency {
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Id { get; set; }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.evteto.com/schemas/DeploymentManifest/1")]
+    public partial class DeploymentManifestMethod {
+        
+        [System.Xml.Serialization.XmlElementAttribute("Condition", typeof(string))]
+        [System.Xml.Serialization.XmlElementAttribute("Key", typeof(DeploymentManifestMethodKey))]
+        public object[] Items { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute("ID")]
+        public DeploymentManifestMethodID Id { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Type { get; set; }
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://www.evteto.com/schemas/DeploymentManifest/1")]
+    public partial class DeploymentManifestMethodKey {
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Name { get; set; }
+        
+        [System.Xml.Serialization.XmlAttributeAttribute()]
+        public string Value { get; set; }
+    }
 
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
