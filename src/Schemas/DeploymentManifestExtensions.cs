@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -56,7 +55,6 @@ namespace EvteTo.Hub.SfdAgent.Schemas
       {
          var deployment = manifest?.Deploy?
             .Where(m => m.Id == method)
-            .Select(m => m)
             .FirstOrDefault();
 
          if (deployment != null)
@@ -79,7 +77,6 @@ namespace EvteTo.Hub.SfdAgent.Schemas
       {
          var deployment = manifest?.Deploy?
             .Where(m => m.Id == method)
-            .Select(m => m)
             .FirstOrDefault();
 
          if (deployment != null)
@@ -98,7 +95,6 @@ namespace EvteTo.Hub.SfdAgent.Schemas
       {
          var deployment = manifest?.Deploy?
             .Where(m => m.Id == method)
-            .Select(m => m)
             .FirstOrDefault();
 
          if (deployment != null)
