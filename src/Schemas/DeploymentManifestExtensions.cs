@@ -41,7 +41,7 @@ namespace EvteTo.Hub.SfdAgent.Schemas
       {
          if (index < manifest?.Dependencies?.Length)
          {
-            dependency = manifest.Dependencies[(int)index];
+            dependency = manifest.Dependencies[index];
             return true;
          }
          else

@@ -126,9 +126,7 @@ namespace EvteTo.Hub.SfdAgent.Schemas
    {
       public static bool IsDaySchedule(this ISchedule schedule)
       {
-         var isDaySchedule = schedule is IDaySchedule;
-         var daySchedule = schedule as IDaySchedule;
-         return isDaySchedule && daySchedule.Days?.Any() == true;
+         return schedule is IDaySchedule daySchedule && daySchedule.Days?.Any() == true;
       }
    }
 
